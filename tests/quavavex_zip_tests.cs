@@ -8,12 +8,15 @@ namespace dravalio.lanlerix.tests
     public class quavavex_zip_tests : IDisposable
     {
         private readonly string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+        private readonly string zip, outdir;
         private readonly quavavex_zip zipper = new quavavex_zip();
         private readonly List<int> counts = new List<int>();
 
         public quavavex_zip_tests()
         {
             Directory.CreateDirectory(dir);
+            zip = Path.Combine(dir, "a.zip");
+            outdir = Path.Combine(dir, "out");
             zipper.progress_num += counts.Add;
         }
 
@@ -54,7 +57,6 @@ namespace dravalio.lanlerix.tests
         [Fact]
         public void zip_files_with_password_puts_files_at_root_encrypted()
         {
-            string zip = Path.Combine(dir, "a.zip"), outdir = Path.Combine(dir, "out");
             Assert.True(zipper.zip_files(new[] { make("x/a.txt"), make("y/b.txt") }, zip, "secret"));
             Assert.True(encrypted(zip));
             Assert.True(zipper.unzip_files(zip, outdir, "secret"));
@@ -65,7 +67,6 @@ namespace dravalio.lanlerix.tests
         [Fact]
         public void zip_files_withdir_keeps_folder_paths_and_0_means_no_password()
         {
-            string zip = Path.Combine(dir, "a.zip"), outdir = Path.Combine(dir, "out");
             Assert.True(zipper.zip_files_withdir(new List<string> { make("x/a.txt") }, zip, "0"));
             Assert.False(encrypted(zip));
             Assert.True(zipper.unzip_files(zip, outdir));
@@ -75,7 +76,6 @@ namespace dravalio.lanlerix.tests
         [Fact]
         public void zip_files_progressbar_counts_each_file()
         {
-            string zip = Path.Combine(dir, "a.zip"), outdir = Path.Combine(dir, "out");
             Assert.True(zipper.zip_files_progressbar(new[] { make("a.txt"), make("b.txt"), make("c.txt") }, zip, "secret"));
             Assert.Equal(new[] { 1, 2, 3 }, counts);
             Assert.True(zipper.unzip_files(zip, outdir, "secret"));
@@ -87,7 +87,6 @@ namespace dravalio.lanlerix.tests
         {
             make("src/a.txt");
             make("src/sub/b.txt");
-            string zip = Path.Combine(dir, "a.zip"), outdir = Path.Combine(dir, "out");
             Assert.True(zipper.zip_folder(Path.Combine(dir, "src"), zip, ""));
             Assert.False(encrypted(zip));
             Assert.True(zipper.unzip_files(zip, outdir));
@@ -100,7 +99,6 @@ namespace dravalio.lanlerix.tests
         [InlineData(null)]
         public void unzip_files_progressbar_counts_each_entry(string passw)
         {
-            string zip = Path.Combine(dir, "a.zip"), outdir = Path.Combine(dir, "out");
             string[] files = { make("a.txt"), make("b.txt") };
             Assert.True(passw == null ? zipper.zip_files(files, zip) : zipper.zip_files(files, zip, passw));
             Assert.True(passw == null ? zipper.unzip_files_progressbar(zip, outdir) : zipper.unzip_files_progressbar(zip, outdir, passw));
@@ -111,7 +109,6 @@ namespace dravalio.lanlerix.tests
         [Fact]
         public void unzip_files_unico_keeps_non_latin_names()
         {
-            string zip = Path.Combine(dir, "a.zip"), outdir = Path.Combine(dir, "out");
             Assert.True(zipper.zip_files(make("Ελληνικά_文件.txt"), zip));
             Assert.True(zipper.unzip_files_unico(zip, outdir));
             assert_text(outdir, "Ελληνικά_文件.txt");
@@ -120,7 +117,6 @@ namespace dravalio.lanlerix.tests
         [Fact]
         public void wrong_or_missing_password_gives_false()
         {
-            string zip = Path.Combine(dir, "a.zip"), outdir = Path.Combine(dir, "out");
             Assert.True(zipper.zip_files(make("a.txt"), zip, "secret"));
             Assert.False(zipper.unzip_files(zip, outdir, "wrong"));
             Assert.False(zipper.unzip_files(zip, outdir));
@@ -130,20 +126,18 @@ namespace dravalio.lanlerix.tests
         [Fact]
         public void entry_outside_target_gives_false_and_writes_nothing_there()
         {
-            string zip = Path.Combine(dir, "a.zip");
             using (Ionic.Zip.ZipFile evil = new Ionic.Zip.ZipFile())
             {
                 evil.AddEntry("../x.txt", "evil");
                 evil.Save(zip);
             }
-            Assert.False(zipper.unzip_files(zip, Path.Combine(dir, "out"), null));
+            Assert.False(zipper.unzip_files(zip, outdir, null));
             Assert.False(File.Exists(Path.Combine(dir, "x.txt")));
         }
 
         [Fact]
         public void missing_file_or_two_files_of_one_name_give_false()
         {
-            string zip = Path.Combine(dir, "a.zip");
             Assert.False(zipper.zip_files(Path.Combine(dir, "missing.txt"), zip));
             Assert.False(zipper.zip_files(new[] { make("x/a.txt"), make("y/a.txt") }, zip));
         }
