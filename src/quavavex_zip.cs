@@ -9,7 +9,7 @@ namespace dravalio.lanlerix
         /// <summary>
         /// The int passed to handlers is the running count of files handled so far, starting at 1.
         /// </summary>
-        public delegate void kjueventhandler(int msg);
+        public delegate void kjueventhandler(int count);
         public event kjueventhandler progress_num;
 
 
